@@ -143,7 +143,6 @@ namespace CropSync.Tests
             foreach (Plant plant in others)
             {
                 plant.TickLong();
-                plant.TickLong();
             }
             Assert.All(others, plant => Assert.Equal(0.1f, plant.Growth));
         }
